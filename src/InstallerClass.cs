@@ -108,15 +108,18 @@ namespace InstallClass
 			// Each step waits for the previous one, so the service is created only after the
 			// driver install has finished.
 			p.WaitForExit();
+			p.Dispose();
 
 
 			// サービス登録
-			sArg = string.Format(@" create LvDeviceManager binPath= ""{0}"" start= auto", exePath);
+			sArg = string.Format(@" create LvDeviceManager binPath= ""\""{0}\"""" start= auto", exePath);
 			p = Process.Start(@"C:\Windows\System32\sc.exe", sArg.ToString());
 			p.WaitForExit();
+			p.Dispose();
 			// サービス開始
 			p = Process.Start(@"C:\Windows\System32\sc.exe", @" start LvDeviceManager");
 			p.WaitForExit();
+			p.Dispose();
 
 		}
 		public override void Rollback(IDictionary savedState) 
@@ -132,13 +135,16 @@ namespace InstallClass
 			// marks it for deletion until it stops.
 			Process proc = Process.Start(@"C:\Windows\System32\sc.exe", @" stop LvDeviceManager");
 			proc.WaitForExit();
+			proc.Dispose();
 			// サービス破棄
 			proc = Process.Start(@"C:\Windows\System32\sc.exe", @" delete LvDeviceManager");
 			proc.WaitForExit();
+			proc.Dispose();
 
 
 			proc = Process.Start(@"C:\Windows\System32\sc.exe", @" delete minispy");
 			proc.WaitForExit();
+			proc.Dispose();
 		}
 
 		protected override void Dispose( bool disposing )

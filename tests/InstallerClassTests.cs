@@ -57,7 +57,7 @@ public class InstallerClassTests : IDisposable
 		Install();
 		Assert.Equal("new", File.ReadAllText(Path.Combine(installDir, "config.ini")));
 		Assert.Equal(new[] { installDir + "driver/minispy.inf", "demand", "RUNNING" }, Service("minispy"));
-		Assert.Equal(new[] { installDir + "lvdevicemgr.exe", "auto", "RUNNING" }, Service("LvDeviceManager"));
+		Assert.Equal(new[] { "\"" + installDir + "lvdevicemgr.exe\"", "auto", "RUNNING" }, Service("LvDeviceManager"));
 	}
 
 	[Fact]
