@@ -54,10 +54,10 @@ namespace InstallClass
 			// デバイスドライバーのインストール
 			// --------------------------------------------
 			// コンテキスト（現在のインストーラ実行環境）からdllホルダーのパス情報を得る
-			string installDir = (string)this.Context.Parameters["installdir"];
+			string installDir = this.Context.Parameters["installdir"];
 			// installdir and srcdir must be passed as custom action parameters, or Path.Combine
 			// throws on null.
-			string srcDir = (string)this.Context.Parameters["srcdir"];
+			string srcDir = this.Context.Parameters["srcdir"];
 
 			// 初期設定が存在するか
 
@@ -113,7 +113,7 @@ namespace InstallClass
 
 			// サービス登録
 			sArg = string.Format(@" create LvDeviceManager binPath= ""\""{0}\"""" start= auto", exePath);
-			p = Process.Start(@"C:\Windows\System32\sc.exe", sArg.ToString());
+			p = Process.Start(@"C:\Windows\System32\sc.exe", sArg);
 			p.WaitForExit();
 			p.Dispose();
 			// サービス開始
